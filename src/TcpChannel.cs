@@ -12,9 +12,6 @@ using com.garrarel.snowstorm.communication.frame.encoder.tcp;
 using com.garrarel.snowstorm.communication.protocol;
 using com.garrarel.snowstorm.communication.processable;
 using allalor.common.log;
-using allalor.common.system.threads;
-using allalor.common.serialization;
-using allalor.common.util.call;
 
 namespace com.garrarel.snowstorm.communication.channel.tcp
 {

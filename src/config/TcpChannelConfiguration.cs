@@ -1,8 +1,5 @@
 using com.garrarel.snowstorm.communication.channel.config;
 using System;
-using com.garrarel.snowstorm.communication.driver.settings;
-using com.garrarel.snowstorm.communication.util.exception;
-using com.garrarel.snowstorm.communication.util;
 
 namespace com.garrarel.snowstorm.communication.channel.tcp.config
 {

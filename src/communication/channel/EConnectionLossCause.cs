@@ -1,0 +1,7 @@
+namespace com.garrarel.snowstorm.communication.channel
+{
+    public enum EConnectionLossCause
+    {
+        IOError
+    }
+}

@@ -1,0 +1,12 @@
+namespace com.garrarel.snowstorm.communication.driver
+{
+    public class Session
+    {
+        public readonly string AccessToken;
+
+        public Session(string accessToken)
+        {
+            AccessToken = accessToken;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.garrarel.snowstorm.communication.protocol
+{
+    public enum EProtocol
+    {
+        Tcp
+    }
+}
