@@ -40,6 +40,7 @@ namespace stubs
             }
             catch (Exception)
             {
+                // Dispose ends the serving.
             }
         }
 

@@ -42,8 +42,8 @@ public class TcpChannelTests
             channel.SendMessage(new ProcessableOutboundMessage(1, 7, "hello"));
             Assert.Equal("1 7 hello", Next());
 
-            channel.Disconnect(() => events.Add("disconnected"));
-            Assert.Equal("disconnected", Next());
+            channel.Disconnect(() => events.Add(channel.Connected));
+            Assert.False((bool)Next());
             object lost;
             Assert.False(events.TryTake(out lost, 500));
         }
