@@ -65,7 +65,7 @@ namespace com.garrarel.snowstorm.communication.channel.tcp
             }
             catch (TypeLoadException ex)
             {
-                Log.Error("Failed to instantiate inbound message class, reason follows :: {0}", ex.InnerException.Message);
+                Log.Error("Failed to instantiate inbound message class, reason follows :: {0}", (ex.InnerException ?? ex).Message);
                 throw;
             }
             catch (Exception ex)
