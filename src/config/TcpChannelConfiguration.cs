@@ -7,10 +7,10 @@ namespace com.garrarel.snowstorm.communication.channel.tcp.config
     {
         public readonly int ConnectionPollRate;
         public readonly int WriteTimeout;
-        protected TcpChannelConfiguration(int connectionPollRate, int connectionTimeOut, uint heartBeatDelay, uint heartBeatTimeout): base(heartBeatDelay, heartBeatTimeout)
+        protected TcpChannelConfiguration(int connectionPollRate, int writeTimeout, uint heartBeatDelay, uint heartBeatTimeout): base(heartBeatDelay, heartBeatTimeout)
         {
             ConnectionPollRate = connectionPollRate;
-            WriteTimeout = connectionTimeOut;
+            WriteTimeout = writeTimeout;
         }
 
         public class Builder : ChannelConfiguration.Builder
